@@ -242,6 +242,7 @@ namespace spv40_odt
                                     msg_head.flag = 0;
                                     msg_head.length = 0;
                                     msg_head.crc = 0;
+                                    msg_body.crc = 0;
                                     msg_step = msg_step_cmd;
                                 }
                                 else

@@ -73,7 +73,7 @@ namespace spv40_odt
                 {
                     // Stale input is discarded and the parser is reset before sending, so leftover
                     // bytes cannot be taken as this command's reply.
-                    update_serial.ReadExisting();
+                    update_serial.DiscardInBuffer();
                     msg_recv.msg_recv_init();
                     update_serial.Write(bytes, 0, bytes.Length);
 
