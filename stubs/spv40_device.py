@@ -6,7 +6,7 @@ socket /tmp/spv40_hid_VVVV_PPPP (the USB HID link, reached through stubs/spv40_h
 16 MiB SPI flash parts (pins 24-29 and 32-37) and RAM kept in memory while it runs.
 Usage: python3 stubs/spv40_device.py [--port /dev/ttyUSB9] [--vid 0000] [--pid 0000]
 """
-import argparse, atexit, os, select, socket, struct, sys, termios, tty, zlib
+import argparse, atexit, os, select, signal, socket, struct, sys, tty, zlib
 
 MAGIC = b'\x42\x55\x58\x58'  # 0x58585542, little-endian
 REPORT = 512
@@ -209,7 +209,6 @@ def main():
 
 
 if __name__ == '__main__':
-    import signal
     signal.signal(signal.SIGTERM, lambda *a: sys.exit(0))
     try:
         main()
