@@ -1701,6 +1701,10 @@ namespace spv40_odt
                 //check
                 if (msg_online_count < 4)
                 {
+                    if (counter >= msg_send_queue.Count)
+                    {
+                        break;
+                    }
                     send_datas = msg_send_queue[counter].msg_to_array();
                     counter++;
 
@@ -1718,11 +1722,6 @@ namespace spv40_odt
                     lock (msg_online_count_lock)
                     {
                         msg_online_count++;
-                    }
-
-                    if (counter >= msg_send_queue.Count)
-                    {
-                        break;
                     }
                 }
             }

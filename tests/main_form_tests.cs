@@ -176,13 +176,19 @@ namespace spv40_odt.Tests
         [Fact]
         public void download_dual_flash_whole_app_splits_files_into_two_parts()
         {
-            byte[] cpu = test_image.random(8192 + 3 * 32 + 20, 21), res = test_image.random(100, 22);
-            string app = test_image.save(test_image.build(0x10, ("CPU", 0x48100000, cpu), ("RES", 0x48200000, res)));
+            byte[] cpu = test_image.random(8192 + 3 * 32 + 20, 21), res = test_image.random(100, 22), tiny = test_image.random(10, 23);
+            string app = test_image.save(test_image.build(0x10, ("CPU", 0x48100000, cpu), ("RES", 0x48200000, res), ("TNY", 0x48300000, tiny)));
             var form = open_form(app);
             find<RadioButton>(form, "rbtn_update_app").Checked = true;
+            // The test host keeps running past a thread's unhandled exception; the program would not.
+            object thrown = null;
+            UnhandledExceptionEventHandler on_throw = (s, e) => thrown = e.ExceptionObject;
+            AppDomain.CurrentDomain.UnhandledException += on_throw;
 
             click_and_wait(form, "btn_download");
 
+            AppDomain.CurrentDomain.UnhandledException -= on_throw;
+            Assert.Null(thrown);
             assert_no_failure(form);
             Assert.Contains("Flash PART2 程序下载...", messages(form));
             int full = cpu.Length / 32 * 32;
@@ -191,6 +197,7 @@ namespace spv40_odt.Tests
             var res_part1 = halves(res, 0, 96, 0).Concat(res.Skip(96)).ToArray();
             Assert.Equal(cpu_part1, read_flash(form, 0x100000 >> 1, cpu_part1.Length));
             Assert.Equal(res_part1, read_flash(form, 0x200000 >> 1, res_part1.Length));
+            Assert.Equal(tiny, read_flash(form, 0x300000 >> 1, tiny.Length));
             form.Close();
         }
 
