@@ -225,8 +225,9 @@ namespace spv40_odt
                 string a = starup_args[0];
                 if (File.Exists(a))
                 {
-                    // The file given on the command line goes to the top of the list and is
+                    // The file given on the command line goes to the top of the list, once, and is
                     // selected below.
+                    cmb_app_files.Items.Remove(a);
                     cmb_app_files.Items.Insert(0, a);
                 }
             }
@@ -264,9 +265,13 @@ namespace spv40_odt
 
             this.odt_config.update_cpu_only = rbtn_update_cpu.Checked;
             // Copies the combo entries into file_name_history from slot 0. CopyTo throws unless
-            // the array has a slot for every entry (at most 10). Slots beyond the entry count keep
-            // their previous values.
+            // the array has a slot for every entry (at most 10). Slots beyond the entry count are
+            // emptied, so entries no longer in the list do not come back.
             cmb_app_files.Items.CopyTo(this.odt_config.file_name_history, 0);
+            for (int i = cmb_app_files.Items.Count; i < this.odt_config.file_name_history.Length; i++)
+            {
+                this.odt_config.file_name_history[i] = String.Empty;
+            }
 
             
             this.odt_config.is_serial_update = rbtn_uart_update.Checked;
@@ -337,10 +342,18 @@ namespace spv40_odt
                 return;
             }
             
-            my_serial_port.PortName = cmb_port.Text;
-            my_serial_port.BaudRate = odt_config.serial_baud_rate;
-            my_serial_port.WriteBufferSize = 32 * 1024;
-            my_serial_port.ReadBufferSize = 32 * 1024;
+            try
+            {
+                my_serial_port.PortName = cmb_port.Text;
+                my_serial_port.BaudRate = odt_config.serial_baud_rate;
+                my_serial_port.WriteBufferSize = 32 * 1024;
+                my_serial_port.ReadBufferSize = 32 * 1024;
+            }
+            catch (Exception ex)
+            {
+                print_message("通讯端口异常：" + ex.Message + "\r\n", Color.DarkRed, true);
+                return;
+            }
 
             // Handlers are attached per job and detached in the matching RunWorkerCompleted. This
             // way the shared worker runs only the job that was just started.
@@ -1707,6 +1720,11 @@ namespace spv40_odt
                     }
                     send_datas = msg_send_queue[counter].msg_to_array();
                     counter++;
+                    // Counted before the write, so a reply that comes at once finds it in flight.
+                    lock (msg_online_count_lock)
+                    {
+                        msg_online_count++;
+                    }
 
                     try
                     {
@@ -1718,10 +1736,6 @@ namespace spv40_odt
                         // receive loop then fails on its 500 ms timeout.
                         Debug.WriteLine($"\r\n{ex.Message} @\r\n{ex.StackTrace}\r\n");
                         return;
-                    }
-                    lock (msg_online_count_lock)
-                    {
-                        msg_online_count++;
                     }
                 }
             }

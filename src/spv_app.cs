@@ -105,6 +105,8 @@ namespace spv40_odt
             List<byte> date_bytes = new List<byte>();
             // Same 24-bit masking. The string runs up to the first NUL byte.
             int offset = (int)build_date_addr & 0xffffff;
+            // A string that starts past the end or has no NUL before the end makes the image bad.
+            if (offset >= app_datas.Length || Array.IndexOf(app_datas, (byte)0, offset) < 0) return -1;
             while(app_datas[offset] != 0)
             {
                 date_bytes.Add(app_datas[offset]);
@@ -115,6 +117,7 @@ namespace spv40_odt
 
             List<byte> time_bytes = new List<byte>();
             offset = (int)build_time_addr & 0xffffff;
+            if (offset >= app_datas.Length || Array.IndexOf(app_datas, (byte)0, offset) < 0) return -1;
             while (app_datas[offset] != 0)
             {
                 time_bytes.Add(app_datas[offset]);

@@ -27,6 +27,7 @@ namespace spv40_odt
       {
         txb_save_file.Text = st.FileName;
       }
+      st.Dispose();
     }
 
     private void btn_box_ok_Click(object sender, EventArgs e)

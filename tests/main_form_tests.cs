@@ -120,8 +120,8 @@ namespace spv40_odt.Tests
             board_fixture.wait(() => btn.Text == idle);
         }
 
-        /// <summary>Answers the next dialog of type T as a user would: fills it, then clicks 确定.</summary>
-        static void answer<T>(Action<T> fill) where T : Form
+        /// <summary>Answers the next dialog of type T as a user would: fills it, then clicks 确定 or the given button.</summary>
+        static void answer<T>(Action<T> fill, string button = "btn_box_ok") where T : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -130,7 +130,7 @@ namespace spv40_odt.Tests
                 if (dialog == null) return;
                 timer.Stop();
                 fill(dialog);
-                find<Button>(dialog, "btn_box_ok").PerformClick();
+                find<Button>(dialog, button).PerformClick();
             };
             timer.Start();
         }
@@ -330,8 +330,23 @@ namespace spv40_odt.Tests
             byte[] cpu = test_image.random(1024, 71);
             string app = test_image.save(test_image.build(0, ("CPU", 0x48071000, cpu)));
             var form = open_form(app);
+            var settings = form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "配置").DropDownItems[0];
+            var tips = new System.Windows.Forms.Timer { Interval = 50 };
+            tips.Tick += (s, e) => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "tips")?.Close();
+            tips.Start();
+            answer<download_config>(d =>
+            {
+                find<ComboBox>(d, "cmb_data_slice").Text = "256";
+                find<ComboBox>(d, "cmb_spl_baud").Text = "abc";
+                find<Button>(d, "btn_box_ok").PerformClick();
+            }, "btn_box_cancel");
+            settings.PerformClick();
+            tips.Stop();
+            Assert.Equal(1024, form.odt_config.data_slice);
+            Assert.Equal(3000000, form.odt_config.spl_baud_rate);
+
             answer<download_config>(d => find<ComboBox>(d, "cmb_data_slice").Text = "256");
-            form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "配置").DropDownItems[0].PerformClick();
+            settings.PerformClick();
             Assert.Equal(256, form.odt_config.data_slice);
             int from = board.line_count;
 
@@ -352,7 +367,11 @@ namespace spv40_odt.Tests
             find<Button>(form, "btn_download").PerformClick();
             files.Text = test_image.save(new byte[100]);
             find<Button>(form, "btn_download").PerformClick();
-            Assert.Equal(new[] { "未能找到app文件！", "无法识别的APP文件！" }, messages(form));
+            files.Text = test_image.save(test_image.build(0, ("CPU", 0x48001000, new byte[16])));
+            find<ComboBox>(form, "cmb_port").SelectedIndex = -1;
+            find<Button>(form, "btn_download").PerformClick();
+            Assert.Equal(new[] { "未能找到app文件！", "无法识别的APP文件！" }, messages(form).Take(2));
+            Assert.StartsWith("通讯端口异常：", messages(form)[2]);
 
             find<RichTextBox>(form, "rtxb_message").ContextMenuStrip.Items[0].PerformClick();
             Assert.Empty(messages(form));
