@@ -353,7 +353,6 @@ namespace spv40_odt
                             {
                                 msg_field_offset = 0;
 
-                                byte[] body_bytes = msg_body_to_array();
                                 UInt32 crc_check = crc32.crc_calcu(msg_body.content);
                                 if (crc_check == msg_body.crc)
                                 {

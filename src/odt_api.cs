@@ -62,7 +62,6 @@ namespace spv40_odt
         /// </summary>
         int odt_transmit(message msg_send, ref message msg_recv, int timeout)
         {
-            string message = String.Empty;
             List<byte> log_bytes = new List<byte>();
             byte[] bytes = msg_send.msg_to_array();
             my_log.write("send:" + BitConverter.ToString(bytes).Replace("-", " ") + "\r\n");
