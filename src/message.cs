@@ -257,7 +257,7 @@ namespace spv40_odt
                         {
                             if (msg_field_offset == 0)
                             {
-                                msg_head.cmd = (UInt16)value;
+                                msg_head.cmd = value;
                                 msg_field_offset++;
                             }
                             else if (msg_field_offset == 1)
@@ -270,13 +270,13 @@ namespace spv40_odt
                         break;
                     case msg_step_seq:
                         {
-                            msg_head.seq = (Byte)value;
+                            msg_head.seq = value;
                             msg_step = msg_step_flag;
                         }
                         break;
                     case msg_step_flag:
                         {
-                            msg_head.flag = (Byte)value;
+                            msg_head.flag = value;
                             msg_step = msg_step_length;
                         }
                         break;
@@ -284,7 +284,7 @@ namespace spv40_odt
                         {
                             if (msg_field_offset == 0)
                             {
-                                msg_head.length = (UInt16)value;
+                                msg_head.length = value;
                                 msg_field_offset++;
                             }
                             else if (msg_field_offset == 1)

@@ -17,7 +17,7 @@ namespace spv40_odt
       // X8 writes eight hex digits, which fit MaxLength and parse back on OK.
       txb_read_start_addr.Text = tmp_form.odt_config.read_addr.ToString("X8");
       txb_read_length.Text = tmp_form.odt_config.read_length.ToString("X8");
-      txb_save_file.Text = tmp_form.odt_config.read_data_file.ToString();
+      txb_save_file.Text = tmp_form.odt_config.read_data_file;
     }
 
     private void btn_select_Click(object sender, EventArgs e)
