@@ -1661,7 +1661,7 @@ namespace spv40_odt
                 }
 
                 //checkout
-                if (msg.msg_head.cmd != 0x0221)
+                if (msg.msg_head.cmd != (message.MSG_CMD_WRITE_FLASH_DATA | message.msg_cmd_type_rsp))
                 {
                     flag_recv_error = true;
                     Debug.WriteLine("CMD_CODE error!");                    
@@ -1769,7 +1769,7 @@ namespace spv40_odt
                     counter += remain_bytes;
                 }
                 message msg = new message();
-                msg.msg_create(0x0121, 0, 0, block_datas);
+                msg.msg_create(message.MSG_CMD_WRITE_FLASH_DATA | message.msg_cmd_type_req, 0, 0, block_datas);
                 msg_send_queue.Add(msg);
             }
         }
